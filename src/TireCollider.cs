@@ -132,9 +132,9 @@ namespace Wheel
             closestPoint = Vector3.ProjectOnPlane(closestPoint, m_Axis);
             var dirNormalized = closestPoint.normalized;
             var closestPointWheelSpace = dirNormalized * m_Radius;
-            // With the limit fixed at 40, the connected anchor sits 40 / 0.5 = 80 units behind the
-            // contact point, back along the direction from the object toward the wheel centre.
-            var positionToAnchor = m_WheelTransform.TransformPoint(closestPoint - dirNormalized * inJoint.linearLimit.limit / 0.5f);
+            // The connected anchor sits one limit behind the contact point, back along the direction
+            // from the object toward the wheel centre, so the limit is reached as the rim touches.
+            var positionToAnchor = m_WheelTransform.TransformPoint(closestPoint - dirNormalized * inJoint.linearLimit.limit);
 
             // The anchor is the rim point facing the object, stored in the local space of the
             // rigidbody that owns the joint.
