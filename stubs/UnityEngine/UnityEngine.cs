@@ -61,7 +61,7 @@ public class GameObject : Object
         return component;
     }
 
-    public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
+    public T GetComponent<T>() => m_Components.OfType<T>().FirstOrDefault();
 
     public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
 
