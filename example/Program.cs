@@ -5,7 +5,7 @@ using UpdateDispatching;
 using Wheel;
 
 /// <summary>
-/// Plays the engine's part for a TireCollider, in a scene that the tests use too.
+/// Plays the engine's part for a TireCollider.
 /// </summary>
 public static class Program
 {

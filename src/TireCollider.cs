@@ -151,8 +151,15 @@ namespace Wheel
 
         void IFixedUpdateHandler.OnFixedUpdate()
         {
-            for (int i = 0, icount = m_Contacts.Count; i < icount; i++)
+            for (int i = m_Contacts.Count - 1; i >= 0; i--)
             {
+                // A destroyed or deactivated collider sends no trigger exit.
+                if (!m_Contacts[i].Collider || !m_Contacts[i].Collider.gameObject.activeInHierarchy)
+                {
+                    Destroy(m_Contacts[i].Joint);
+                    m_Contacts.RemoveAt(i);
+                    continue;
+                }
                 UpdateContact(m_Contacts[i].Collider, m_Contacts[i].Joint);
             }
         }

@@ -15,7 +15,6 @@ public class TireColliderTests : IFixedUpdateHandler
         m_FixedUpdates++;
     }
 
-    // The world anchor is at -0.05: the stretch to a connected anchor at 40 is the limit + 0.05.
     [Theory]
     [InlineData(false, "(0.00, 40.00, 0.00)")]
     [InlineData(true, "(0.00, 40.50, 0.00)")]
@@ -43,6 +42,9 @@ public class TireColliderTests : IFixedUpdateHandler
         car.SendMessage("OnTriggerEnter", ground);
         var groundJoint = car.GetComponent<ConfigurableJoint>();
         car.SendMessage("OnTriggerEnter", MakeGround());
+        var lostGround = MakeGround();
+        car.SendMessage("OnTriggerEnter", lostGround);
+        Object.Destroy(lostGround);
         car.SendMessage("OnTriggerEnter", trigger);
         car.SendMessage("OnTriggerExit", trigger);
         car.transform.position = new Vector3(5.3f, 0.3f, 0f);

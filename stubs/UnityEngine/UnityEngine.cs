@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity engine: the members that are called, and no physics.
+// A plain stand-in for the Unity engine: called members only, no physics.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,8 +18,7 @@ public struct Vector3(float inX, float inY, float inZ)
 
     public static Vector3 forward => new Vector3(0f, 0f, 1f);
 
-    // A zero vector stays zero, as the engine's does.
-    public Vector3 normalized => Dot(this, this) > 0f ? this * (1f / (float)Math.Sqrt(Dot(this, this))) : new Vector3();
+    public Vector3 normalized => this * (1f / (float)Math.Sqrt(Dot(this, this)));
 
     public static float Dot(Vector3 inA, Vector3 inB) => inA.x * inB.x + inA.y * inB.y + inA.z * inB.z;
 
@@ -38,7 +37,6 @@ public class Object
 {
     private bool m_Destroyed;
 
-    // A destroyed component leaves its GameObject and tests false.
     public static void Destroy(Object inObject)
     {
         inObject.m_Destroyed = true;
@@ -51,6 +49,8 @@ public class Object
 public class GameObject : Object
 {
     public readonly Transform transform = new Transform();
+
+    public bool activeInHierarchy = true;
 
     internal List<Component> m_Components = new List<Component>();
 
@@ -65,7 +65,6 @@ public class GameObject : Object
 
     public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
 
-    // Calls the method, even a private one, on each component.
     public void SendMessage(string inMethodName, object inValue)
     {
         // A copy: the message may add or destroy components.
@@ -94,7 +93,6 @@ public class Rigidbody : Component
 {
 }
 
-// A position only: no rotation or scale.
 public class Transform
 {
     public Vector3 position;
@@ -132,8 +130,7 @@ public class BoxCollider : Collider
 public enum ConfigurableJointMotion
 {
     Locked,
-    Limited,
-    Free
+    Limited
 }
 
 public struct SoftJointLimit
