@@ -66,37 +66,35 @@ namespace Wheel
             {
                 return;
             }
+            // The joint is added to the tire's rigidbody object, not to this component's
+            // object.
+            var newJoint = m_TireTrigger.attachedRigidbody.gameObject.AddComponent<ConfigurableJoint>();
+            newJoint.autoConfigureConnectedAnchor = false;
+            newJoint.configuredInWorldSpace = true;
+            newJoint.connectedBody = inCollider.attachedRigidbody;
+            newJoint.xMotion = ConfigurableJointMotion.Limited;
+            newJoint.linearLimit = new SoftJointLimit
             {
-                // The joint is added to the tire's rigidbody object, not to this component's
-                // object.
-                var newJoint = m_TireTrigger.attachedRigidbody.gameObject.AddComponent<ConfigurableJoint>();
-                newJoint.autoConfigureConnectedAnchor = false;
-                newJoint.configuredInWorldSpace = true;
-                newJoint.connectedBody = inCollider.attachedRigidbody;
-                newJoint.xMotion = ConfigurableJointMotion.Limited;
-                newJoint.linearLimit = new SoftJointLimit
-                {
-                    limit = 40f,
-                    contactDistance = m_ContactDistance,
-                    bounciness = m_Bounciness
-                };
-                newJoint.linearLimitSpring = new SoftJointLimitSpring
-                {
-                    spring = m_Spring,
-                    damper = m_Damper
-                };
-                UpdateContact(inCollider, newJoint);
-                m_Contacts.Add(new Contact
-                {
-                    Collider = inCollider,
-                    Joint = newJoint
-                });
-                // Fixed updates are registered only when the first contact arrives. The block at
-                // line 110 deregisters them once the last contact leaves.
-                if (m_Contacts.Count == 1)
-                {
-                    m_UpdateContract.TryRegisterFixedUpdate(this);
-                }
+                limit = 40f,
+                contactDistance = m_ContactDistance,
+                bounciness = m_Bounciness
+            };
+            newJoint.linearLimitSpring = new SoftJointLimitSpring
+            {
+                spring = m_Spring,
+                damper = m_Damper
+            };
+            UpdateContact(inCollider, newJoint);
+            m_Contacts.Add(new Contact
+            {
+                Collider = inCollider,
+                Joint = newJoint
+            });
+            // Fixed updates are registered only when the first contact arrives. The block at
+            // line 110 deregisters them once the last contact leaves.
+            if (m_Contacts.Count == 1)
+            {
+                m_UpdateContract.TryRegisterFixedUpdate(this);
             }
         }
 
@@ -106,19 +104,17 @@ namespace Wheel
             {
                 return;
             }
+            // Contacts are matched by reference, so each collider maps to the joint made when
+            // it entered.
+            var index = m_Contacts.FindIndex((Contact c) => (object)inCollider == (object)c.Collider);
+            if (index != -1)
             {
-                // Contacts are matched by reference, so each collider maps to the joint made when
-                // it entered.
-                var index = m_Contacts.FindIndex((Contact c) => (object)inCollider == (object)c.Collider);
-                if (index != -1)
-                {
-                    Destroy(m_Contacts[index].Joint);
-                    m_Contacts.RemoveAt(index);
-                }
-                if (m_Contacts.Count == 0)
-                {
-                    m_UpdateContract.TryDeregisterFixedUpdate(this);
-                }
+                Destroy(m_Contacts[index].Joint);
+                m_Contacts.RemoveAt(index);
+            }
+            if (m_Contacts.Count == 0)
+            {
+                m_UpdateContract.TryDeregisterFixedUpdate(this);
             }
         }
 
