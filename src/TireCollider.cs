@@ -90,8 +90,8 @@ namespace Wheel
                 Collider = inCollider,
                 Joint = newJoint
             });
-            // Fixed updates are registered only when the first contact arrives. The block at
-            // line 110 deregisters them once the last contact leaves.
+            // Fixed updates are registered only when the first contact arrives.
+            // OnTriggerExit deregisters them once the last contact leaves.
             if (m_Contacts.Count == 1)
             {
                 m_UpdateContract.TryRegisterFixedUpdate(this);
