@@ -120,7 +120,7 @@ namespace Wheel
 
         private void UpdateContact(Collider inCollider, ConfigurableJoint inJoint)
         {
-            var capsuleTransform = m_TireTrigger.attachedRigidbody.transform;
+            var rigidbodyTransform = m_TireTrigger.attachedRigidbody.transform;
             var closestPoint = m_WheelTransform.InverseTransformPoint(inCollider.ClosestPoint(m_WheelTransform.position));
             // Dropping the component along m_Axis keeps the anchor in the wheel's plane. If the
             // projected point is the wheel centre, the direction becomes zero and the anchor falls
@@ -134,7 +134,7 @@ namespace Wheel
 
             // The anchor is the rim point facing the object, stored in the local space of the
             // rigidbody that owns the joint.
-            inJoint.anchor = capsuleTransform.InverseTransformPoint(m_WheelTransform.TransformPoint(closestPointWheelSpace));
+            inJoint.anchor = rigidbodyTransform.InverseTransformPoint(m_WheelTransform.TransformPoint(closestPointWheelSpace));
             inJoint.axis = m_WheelTransform.TransformDirection(dirNormalized);
             inJoint.secondaryAxis = m_WheelTransform.TransformDirection(m_Axis);
             // A collider with no rigidbody leaves connectedBody null, so the connected anchor is
